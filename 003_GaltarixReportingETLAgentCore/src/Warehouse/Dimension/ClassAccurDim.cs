@@ -1,0 +1,9 @@
+using Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base;
+
+namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension
+{
+    // Regular dimension
+    internal class ClassAccurDim : ClassAccurDimBase
+    {
+    }
+}
