@@ -80,10 +80,6 @@ namespace Galtarix.Reporting.ETLAgent.Core.Tasks
             break;
           }
         }
-
-        // Released only on a normal finish; if an exception escapes the loop the staging lock
-        // stays set and the warehouse load keeps waiting.
-        Semaphore.GetInstance().UnlockMq2Staging();
       }
       catch (ServiceStoppingException)
       {
@@ -94,6 +90,11 @@ namespace Galtarix.Reporting.ETLAgent.Core.Tasks
       {
         _logger.LogError(GetType(),
                          "An exception occured in service thread ...", e);
+      }
+      finally
+      {
+        // Released however the run ends, so the warehouse load never waits for it forever.
+        Semaphore.GetInstance().UnlockMq2Staging();
       }
 
       if (Semaphore.GetInstance().IsManualServiceStopRequested())
