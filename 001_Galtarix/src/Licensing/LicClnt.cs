@@ -5,7 +5,7 @@ using Galtarix.SAL.Client;
 using Galtarix.SAL.Common;
 using Galtarix.SAL.Inf;
 using Galtarix.Licensing.TotalAgility.Proxy;
-using Galtarix.Licensing.TotalAgility.Proxy.WcfServices;
+using Constants = Galtarix.SAL.Client.Constants;
 
 namespace Galtarix.Licensing
 {
@@ -333,7 +333,7 @@ namespace Galtarix.Licensing
 				// The current key and boot id are sent as they stand. Before Connect succeeds they
 				// are -1 and Guid.Empty.
 				byte[] retval = ExecuteImplementation(m_serverKey, m_id,
-					eOperation, oArgArray, ref returnObject, ref oRefArgArray);
+					(ACLicInf.LicOperationEnum)eOperation, oArgArray, ref returnObject, ref oRefArgArray);
 				if (retval != null)
 				{
 					ex = LicensingDeserializationBinder.DeserializeServerException(retval);

@@ -14,6 +14,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
 using System.Security.Permissions;
 using System.Threading;
+using Constants = Galtarix.SAL.Client.Constants;
 
 namespace Galtarix.Licensing
 {

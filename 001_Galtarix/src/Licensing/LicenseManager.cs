@@ -245,7 +245,7 @@ namespace Galtarix.Licensing
                 {
                     try
                     {
-                        int warningDays = conn.GetLicExpireWarningDays(lic.ID);
+                        int warningDays = conn.GetExpireWarningDays(lic.ID);
                         ret.Add(lic.ID, warningDays);
                     }
                     catch

@@ -1,15 +1,6 @@
 using System;
-using System.Web.Services.Protocols;
-
-using Galtarix.Licensing;
 
 using Galtarix.SAL.Client;
-using Galtarix.Licensing.Enterprise;
-using Galtarix.Licensing.Activation;
-using Galtarix.SAL.Client.SSO;
-using License = Galtarix.Licensing.Enterprise.License;
-using Galtarix.Licensing.Utilities;
-using Galtarix.SAL.Client.Web;
 
 namespace Galtarix.Licensing
 {

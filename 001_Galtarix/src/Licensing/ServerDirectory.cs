@@ -34,6 +34,23 @@ namespace Galtarix.Licensing
 
         private bool useDefaultWebProxy;
 
+        /// <summary>
+        /// A given list is kept in memory only; without one the list is read from the configured
+        /// location and reloaded once a minute.
+        /// </summary>
+        public ServerDirectory(SALicServerInfoArray serverList)
+        {
+            servers = new List<SALicServerInfo>();
+            if (serverList != null)
+            {
+                configStore = new ServerConfigAdapter(serverList);
+                remoteSite = serverList.RemoteSite;
+            }
+            else
+                configStore = new ServerListStore();
+            CacheSeconds = 60;
+        }
+
         public void ApplyServerArray(SALicServerInfoArray serverArray)
         {
             if (serverArray != null)

@@ -178,6 +178,24 @@ namespace Galtarix.SAL.Client
 
 
 		/// <summary>
+		/// Deserializes licensing data of any permitted type.
+		/// </summary>
+		public static object DeserializeObject( byte[] byArr )
+		{
+			return Deserialize( byArr );
+		}
+
+		/// <summary>
+		/// Deserializes the connected stations reported by the server.
+		/// </summary>
+		public static ACLicInf.IConnectedStationLicense[] DeserializeConnectedStations( byte[] byArr )
+		{
+			object[] oStations = (object[]) Deserialize( byArr );
+
+			return Array.ConvertAll( oStations, o => (ACLicInf.IConnectedStationLicense) o );
+		}
+
+		/// <summary>
 		/// Deserializes the specified byte array using LicensingDeserializationBinder
 		/// and returns the result
 		/// </summary>

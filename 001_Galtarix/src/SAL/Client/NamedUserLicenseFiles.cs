@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -157,6 +159,39 @@ namespace Galtarix.SAL.Client
             }
             catch (ThreadInterruptedException)
             {
+            }
+        }
+
+        /// <summary>
+        /// Reads the cache file; a missing or unreadable file gives null. The file holds the
+        /// serialized cache, protected for the current user and base64 encoded.
+        /// </summary>
+        internal static NamedUserLocalLicenseFile ReadFlistFile(string filename)
+        {
+            if (!File.Exists(filename))
+                return null;
+            try
+            {
+                byte[] data = ProtectedData.Unprotect(Convert.FromBase64String(LimitedFileRead(filename)),
+                    _dataProtectionAdditionalEntropy, DataProtectionScope.CurrentUser);
+                using (var stream = new MemoryStream(data))
+                {
+                    return (NamedUserLocalLicenseFile)new BinaryFormatter().Deserialize(stream);
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        internal void WriteFlistFile(string filename)
+        {
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, this);
+                LimitedFileWrite(filename, Convert.ToBase64String(ProtectedData.Protect(stream.ToArray(),
+                    _dataProtectionAdditionalEntropy, DataProtectionScope.CurrentUser)));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Galtarix.SAL.Common;
-using Galtarix.SAL.Common.Types;
 
 
 

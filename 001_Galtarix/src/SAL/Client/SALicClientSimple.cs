@@ -1,7 +1,6 @@
 using System;
 using Galtarix.SAL.Common;
 using Galtarix.SAL.Inf;
-using Galtarix.SAL.Client.Internal;
 using Galtarix.SAL.Client.Constants;
 using Galtarix.Licensing;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Galtarix.AutoCapture.LicCommon;
 using Galtarix.SAL;
 using Galtarix.SAL.Common;
 using Galtarix.SAL.Client.SALicWsdl;
@@ -238,7 +237,7 @@ namespace Galtarix.SAL.Client
                 if (wcfEx != null) //if there was an error, throw exception
                 {
                     ex = new Galtarix.SAL.Inf.SALicSrvException(
-                        wcfEx.Source, wcfEx.Error, wcfEx.ClientResponse, wcfEx.Message, "");
+                        wcfEx.Source, wcfEx.Error, (Galtarix.SAL.Inf.SALicClientErrResponseEnum)wcfEx.ClientResponse, wcfEx.Message, "");
                     TimeSpan oSpan = DateTime.Now - oBegin;
                     LOG.Log("Execution operation failed on server " +
                         m_oServer.Name + " with error " + ex.Message);
@@ -309,7 +308,7 @@ namespace Galtarix.SAL.Client
                     if (wcfEx != null)
                     {
                         throw new Galtarix.SAL.Inf.SALicSrvException(
-                            wcfEx.Source, wcfEx.Error, wcfEx.ClientResponse, wcfEx.Message, "");
+                            wcfEx.Source, wcfEx.Error, (Galtarix.SAL.Inf.SALicClientErrResponseEnum)wcfEx.ClientResponse, wcfEx.Message, "");
                     }
                     // The boot guid is recorded only after the server reported no error, so a
                     // failed connect leaves it empty.
@@ -410,11 +409,11 @@ namespace Galtarix.SAL.Client
                     // cannot loop.
                     if (null != wcfEx) //if there is an error the second time, just throw it
                         throw new Galtarix.SAL.Inf.SALicSrvException(
-                        wcfEx.Source, wcfEx.Error, wcfEx.ClientResponse, wcfEx.Message, "");
+                        wcfEx.Source, wcfEx.Error, (Galtarix.SAL.Inf.SALicClientErrResponseEnum)wcfEx.ClientResponse, wcfEx.Message, "");
                 }
                 else//if the error was anything else - just throw it
                     throw new Galtarix.SAL.Inf.SALicSrvException(
-                    wcfEx.Source, wcfEx.Error, wcfEx.ClientResponse, wcfEx.Message, "");
+                    wcfEx.Source, wcfEx.Error, (Galtarix.SAL.Inf.SALicClientErrResponseEnum)wcfEx.ClientResponse, wcfEx.Message, "");
             }
             return aReturn;
         }

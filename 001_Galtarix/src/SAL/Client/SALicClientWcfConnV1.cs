@@ -418,8 +418,8 @@ namespace Galtarix.SAL.Client
 				int nErr = e.Error;
 				// Only "not available" and "not found" mean the licence is absent. Any other
 				// server error propagates.
-				if (nErr == (int)SALicErrorCodes.SERLicC_LicenseNotAvailable 
-					|| nErr == (int)SALicErrorCodes.SERLicC_LicenseNotFound)
+				if (nErr == (int)SALicErrorCodes.NoLicense 
+					|| nErr == (int)SALicErrorCodes.LicNotFound)
 					return false;
 				throw;
 			}

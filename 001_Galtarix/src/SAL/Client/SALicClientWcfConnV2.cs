@@ -52,7 +52,7 @@ namespace Galtarix.SAL.Client
                 // The server key and boot GUID are passed by ref, so the server can update them on
                 // each call. The stateless flag is sent with every request.
                 result = m_oWcf.Execute2(m_strHostName, m_strName, ref m_lSrvKey, ref m_oServerBootGuid,
-                    DateTime.Now, eOperation, m_bStateless, oArgArray, ref oRefArgArray);
+                    DateTime.Now, (ACLicInf.LicOperationEnum)eOperation, m_bStateless, oArgArray, ref oRefArgArray);
 	        }
 	        catch (FaultException<SALicSrvExceptionWcf> e)
 	        {
@@ -74,6 +74,16 @@ namespace Galtarix.SAL.Client
             }
             return result;
             } // end of using
+        }
+
+        /// <summary>
+        /// Address of the server's version text, beside the service endpoint and with the same
+        /// scheme.
+        /// </summary>
+        internal static string getURL(SALicServerInfo serverInfo)
+        {
+            bool https = serverInfo.EnableHttps || serverInfo.PortNumber == SALicServerInfo.WCF_HTTPS_DEFAULT_PORT;
+            return string.Format("{0}://{1}:{2}/GaltarixED/Version", https ? "https" : "http", serverInfo.Name, serverInfo.PortNumber);
         }
 
         internal static Version GetServerFileVersion( SALicServerInfo serverInfo, int delaySecondsOnServer)

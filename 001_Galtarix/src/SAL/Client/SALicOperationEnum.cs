@@ -1,9 +1,9 @@
-namespace Galtarix.SAL.Client
+namespace Galtarix.SAL.Client.Constants
 {
 	/// <summary>
 	/// Operation type internally used between client and server.
 	/// </summary>
-	internal enum SALicOperationEnum
+	public enum SALicOperationEnum
 	{
 		/// <summary>
 		/// Initialization operation.

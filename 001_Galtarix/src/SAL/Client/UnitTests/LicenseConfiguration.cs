@@ -113,12 +113,12 @@ namespace Galtarix.SAL.Client.UnitTests
                         }
                         else if (info.IsFeatureLicense())
                         {
-                            config.AddStationLicense( info.ID, info.FeatureCountMax );
+                            config.AddStationLicense( info.ID, (int)info.FeatureCountMax );
                         }
                         else
                         {
                             config.AddVolumeLicense( info.ID, info.PeriodicVolumeTime,
-                                                     info.PeriodicVolumeMax, info.AbsoluteVolumeMax );
+                                                     (int)info.PeriodicVolumeMax, (int)info.AbsoluteVolumeMax );
                         }
                     }
                     return config;
