@@ -58,10 +58,12 @@ namespace Galtarix.Licensing
 			lock (_lockGlobalConnection)
 			{
 				// Unregisters only when the last connection is released and the channel was
-				// created here; the count is reset to zero to tolerate extra releases.
+				// created here; the count is reset to zero to tolerate extra releases, such as the
+				// release before the first acquire.
 				if (--_connections <= 0 && _haveRemotingClientChannel == false)
 				{
-					System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(_globalChannelallocation);
+					if (_globalChannelallocation != null)
+						System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(_globalChannelallocation);
 					_globalChannelallocation = null;
 					_connections = 0;
 				}
