@@ -39,9 +39,10 @@ namespace Galtarix.Reporting.Integration
         /// </summary>
         public static Receiver CreateAzureReceiver(string tenantCode)
         {
-            if (!Reporting.IsTenantInitialized(tenantCode))
+            Reporting.TenantSettings tenant = Reporting.GetTenant(tenantCode);
+            if (tenant == null)
                 throw new InvalidOperationException("Tenant " + tenantCode + " is not initialized: call Reporting.InitializeTenant first.");
-            throw new NotSupportedException("Receiving a tenant's messages from Azure storage is not available in this build; leave TenantCode empty to receive from the WSA.");
+            return new AzureReceiver(tenantCode, tenant.StorageConnectionString, tenant.RetryPolicy);
         }
 
         /// <summary>

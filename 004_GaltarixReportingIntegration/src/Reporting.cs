@@ -27,15 +27,19 @@ namespace Galtarix.Reporting.Integration
             }
         }
 
-        internal static bool IsTenantInitialized(string tenantCode)
+        /// <summary>
+        /// The tenant's settings, or null when it is not initialized.
+        /// </summary>
+        internal static TenantSettings GetTenant(string tenantCode)
         {
             lock (Tenants)
             {
-                return tenantCode != null && Tenants.ContainsKey(tenantCode);
+                TenantSettings settings;
+                return tenantCode != null && Tenants.TryGetValue(tenantCode, out settings) ? settings : null;
             }
         }
 
-        private class TenantSettings
+        internal class TenantSettings
         {
             public string DeploymentType;
             public string StorageConnectionString;
