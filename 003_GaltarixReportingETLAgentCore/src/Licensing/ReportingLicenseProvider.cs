@@ -11,7 +11,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Licensing
     /// </summary>
     internal class ReportingLicenseProvider: ILicenseProvider, IDisposable
     {
-        protected const SALicenseIds LicenseID = SALicenseIds.SALIC_ID_GALTARIX_Capture_REPORTING;
+        protected const SALicenseIds LicenseID = SALicenseIds.GaltarixReporting;
         private const int TcmReportingLicenseError = 1;
         private const int TcmReportingLicenseExpiresSoonWarning = 2;
         private readonly object _schlussel = new Object();
