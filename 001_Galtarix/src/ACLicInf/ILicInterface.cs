@@ -16,10 +16,7 @@ namespace ACLicInf
 	/// <summary>
 	/// The server object behind ILicInterface; its type name is the remoting object URI.
 	/// </summary>
-	public abstract class LicInterface : MarshalByRefObject, ILicInterface
+	public abstract class LicInterface : MarshalByRefObject
 	{
-		public abstract Guid Ping();
-		public abstract byte[] GetLicSrvKey(string hostKey, string name, ref long key, ref Guid bootGuid);
-		public abstract byte[] Execute(long key, Guid bootGuid, LicOperationEnum operation, object[] args, ref object returnObject, ref object[] refArgs);
 	}
 }
