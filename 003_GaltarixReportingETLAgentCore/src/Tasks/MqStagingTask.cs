@@ -52,10 +52,11 @@ namespace Galtarix.Reporting.ETLAgent.Core.Tasks
         // Starts at 1 so the loop runs at least once; a pass that moves no messages ends the loop
         // early.
         int totalCount = 1; // continue when messages processed
-        // One position per broker URL, all starting at 1; each pass returns updated positions that
-        // feed the next pass.
-        int[] brokersIdx = new int[_config.GetWSAUrl().Length];
-        for (int idx = 0; idx < _config.GetWSAUrl().Length; ++idx)
+        // One position per broker URL, or one for the tenant's queue, all starting at 1; each pass
+        // returns updated positions that feed the next pass.
+        int brokers = string.IsNullOrEmpty(_config.TenantCode) ? _config.GetWSAUrl().Length : 1;
+        int[] brokersIdx = new int[brokers];
+        for (int idx = 0; idx < brokers; ++idx)
         {
           brokersIdx[idx] = 1;
         }
