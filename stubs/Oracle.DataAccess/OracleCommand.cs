@@ -64,9 +64,35 @@ namespace Oracle.DataAccess.Client
             return Run(true);
         }
 
+        /// <summary>
+        /// An Oracle session keeps several readers open beside its other commands; a PostgreSQL
+        /// session runs one command at a time. So the rows are read at once, and the reader handed
+        /// back holds them.
+        /// </summary>
         public DbDataReader ExecuteReader()
         {
-            return OracleException.Run(() => CreateNpgsqlCommand(out _).ExecuteReader());
+            return OracleException.Run(() =>
+            {
+                using (NpgsqlCommand cmd = CreateNpgsqlCommand(out _))
+                using (NpgsqlDataReader reader = cmd.ExecuteReader())
+                {
+                    DataTable rows = new DataTable();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        string name = reader.GetName(i);
+                        rows.Columns.Add(rows.Columns.Contains(name) ? name + "_" + i : name, reader.GetFieldType(i));
+                    }
+                    object[] values = new object[reader.FieldCount];
+                    rows.BeginLoadData();
+                    while (reader.Read())
+                    {
+                        reader.GetValues(values);
+                        rows.LoadDataRow(values, true);
+                    }
+                    rows.EndLoadData();
+                    return rows.CreateDataReader();
+                }
+            });
         }
 
         public void Dispose()
