@@ -55,7 +55,7 @@ namespace Oracle.DataAccess.Client
         public void WriteToServer(DataTable table)
         {
             int[] source = this.ColumnMappings.Select(m => table.Columns.IndexOf(m.SourceColumn)).ToArray();
-            Copy(table.Rows.Cast<DataRow>().Select(row => source.Select(i => row[i]).ToArray()));
+            Copy(table.Rows.Cast<DataRow>().Where(row => row.RowState != DataRowState.Deleted).Select(row => source.Select(i => row[i]).ToArray()));
         }
 
         /// <summary>Reads the source only through FieldCount, GetName, Read and GetValue.</summary>

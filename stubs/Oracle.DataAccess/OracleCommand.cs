@@ -95,6 +95,7 @@ namespace Oracle.DataAccess.Client
             });
         }
 
+        /// <summary>Each run makes and releases its own Npgsql command, so nothing is held here.</summary>
         public void Dispose()
         {
         }

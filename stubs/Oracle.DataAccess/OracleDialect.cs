@@ -1,7 +1,6 @@
 // Part of the stand-in for Oracle.DataAccess.Client: rewrites the Oracle SQL the agent emits into
 // PostgreSQL where PostgreSQL rejects it. Small and rule-based, for the statements the agent builds.
 using System;
-using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Oracle.DataAccess.Client
