@@ -96,32 +96,41 @@ namespace Galtarix.Reporting.Tests.Database
             int key = _staging.ExecuteScalarInt("select coalesce(max(kc_batch_action_key), 0) + 1 from kc_batch_action");
             DateTime ended = new DateTime(2024, 5, 1, 13, 30, 15, DateTimeKind.Utc);
 
-            DataTable actions = factory.CreateTable(typeof(KcBatchAction), "kc_batch_action");
-            DataRow action = actions.NewRow();
-            action["kc_batch_action_key"] = key;
-            action["kc_batch_action_id"] = id;
-            action["s_type_is_attended"] = true;
-            action["ta_node_id"] = (short)7;
-            action["session_end_datetime"] = ended;
-            actions.Rows.Add(action);
-            var loadActions = new LoadKcBatchAction();
-            loadActions.LoadData(_staging, actions);
-            loadActions.UpdateData(_staging, actions, null);
+            try
+            {
+                DataTable actions = factory.CreateTable(typeof(KcBatchAction), "kc_batch_action");
+                DataRow action = actions.NewRow();
+                action["kc_batch_action_key"] = key;
+                action["kc_batch_action_id"] = id;
+                action["s_type_is_attended"] = true;
+                action["ta_node_id"] = (short)7;
+                action["session_end_datetime"] = ended;
+                actions.Rows.Add(action);
+                var loadActions = new LoadKcBatchAction();
+                loadActions.LoadData(_staging, actions);
+                loadActions.UpdateData(_staging, actions, null);
 
-            DataTable fields = factory.CreateTable(typeof(BatchField), "batch_field");
-            fields.Rows.Add(0, key, id, "Invoice", "42");
-            var loadFields = new LoadBatchField();
-            loadFields.LoadData(_staging, fields);
-            loadFields.UpdateData(_staging, fields, "kc_batch_action");
+                DataTable fields = factory.CreateTable(typeof(BatchField), "batch_field");
+                fields.Rows.Add(0, key, id, "Invoice", "42");
+                var loadFields = new LoadBatchField();
+                loadFields.LoadData(_staging, fields);
+                loadFields.UpdateData(_staging, fields, "kc_batch_action");
 
-            IDataReader reader = _staging.Select("select s_type_is_attended, ta_node_id, session_end_datetime from kc_batch_action where kc_batch_action_id = :id",
-                                                 _staging.CreateParameter("id", id));
-            Assert.True(reader.Read());
-            Assert.Equal(1, Convert.ToInt32(reader[0]));
-            Assert.Equal(7, Convert.ToInt32(reader[1]));
-            Assert.Equal(new DateTime(2024, 5, 1, 13, 30, 15), reader[2]);
-            reader.Close();
-            Assert.Equal(1, CountStaging("select count(*) from batch_field where parent_alt_key = :id and batch_field_key > 0 and field_value = '42'", "id", id));
+                IDataReader reader = _staging.Select("select s_type_is_attended, ta_node_id, session_end_datetime from kc_batch_action where kc_batch_action_id = :id",
+                                                     _staging.CreateParameter("id", id));
+                Assert.True(reader.Read());
+                Assert.Equal(1, Convert.ToInt32(reader[0]));
+                Assert.Equal(7, Convert.ToInt32(reader[1]));
+                Assert.Equal(new DateTime(2024, 5, 1, 13, 30, 15), reader[2]);
+                reader.Close();
+                Assert.Equal(1, CountStaging("select count(*) from batch_field where parent_alt_key = :id and batch_field_key > 0 and field_value = '42'", "id", id));
+            }
+            finally
+            {
+                // The staged action would otherwise wait for the warehouse job of another test.
+                _staging.ExecuteNonQuery("delete from batch_field where parent_alt_key = :id", _staging.CreateParameter("id", id));
+                _staging.ExecuteNonQuery("delete from kc_batch_action where kc_batch_action_id = :id", _staging.CreateParameter("id", id));
+            }
         }
 
         /// <summary>
