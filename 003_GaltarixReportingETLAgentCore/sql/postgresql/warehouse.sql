@@ -4,7 +4,6 @@
 -- Each surrogate key comes from <table>_seq, named by the agent's inserts or filled in where an
 -- insert leaves the key out. Every dimension has a -1 row for an unknown or unset value.
 
-
 create sequence etl_job_seq;
 create sequence etl_job_details_seq;
 create sequence admin_context_dim_seq;
