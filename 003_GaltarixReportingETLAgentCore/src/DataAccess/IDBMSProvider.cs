@@ -106,7 +106,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
 		/// <summary>
 		/// Streams from a reader; mappings pairs source column names with target column names.
 		/// </summary>
-		int ExecuteBulkCopyTask(string tableName, IDataReader data, IDictionary<string, string> mappings);
+		int ExecuteBulkCopyTask(string tableName, IDataReader data, IDictionary<string, string> mappings = null);
 
 		/// <summary>
 		/// Executes a stored procedure using the Dbcommand's current connection. Uses the default CommandTimeoutSeconds value configured.
@@ -114,7 +114,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
 		/// <param name="sql">The sql.</param>
 		/// <param name="paramList">The parameter list.</param>
 		/// <returns>Number of rows affected.</returns>
-		int ExecuteNonQuery(string sql, IDataParameter[] paramList);
+		int ExecuteNonQuery(string sql, params IDataParameter[] paramList);
 
         /// <summary>
         /// Executes an Execute Procedure Command using the Dbcommand's current connection. Uses the default CommandTimeout value configured.
@@ -123,7 +123,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         /// <param name="paramList">The parameter list.</param>
         /// <returns>Number of rows affected.</returns>
         /// <remarks>This function should be implemented based on the database provider's specifications with regards to the handling of Stored Procedures.</remarks>
-        int ExecuteSP(string sql, IDataParameter[] paramList);
+        int ExecuteSP(string sql, params IDataParameter[] paramList);
 
 	    /// <summary>
 	    /// Same as ExecuteSP but with the timeout given by the caller instead of the configured
@@ -137,7 +137,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         /// <param name="sql">The SQL.</param>
         /// <param name="paramList">The parameters.</param>
         /// <returns></returns>
-        int ExecuteScalarInt(string sql, IDataParameter[] paramList);
+        int ExecuteScalarInt(string sql, params IDataParameter[] paramList);
         /// <summary>
         /// Single-parameter overload of ExecuteScalarInt.
         /// </summary>
@@ -157,7 +157,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         /// <param name="sql">The sql.</param>
         /// <param name="paramList">The param list.</param>
         /// <returns>The value of the first column of the first row, in string form</returns>
-        string ExecuteScalarString(string sql, IDataParameter[] paramList);
+        string ExecuteScalarString(string sql, params IDataParameter[] paramList);
         /// <summary>
         /// Single-parameter overload of ExecuteScalarString.
         /// </summary>
@@ -166,7 +166,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         /// <summary>
         /// Executes an Insert query and returns the key of the inserted entry using the given or default Command Timeout.
         /// </summary>
-        int InsertOneReturnId(string keyColumnName, string sql, IDataParameter[] paramList);
+        int InsertOneReturnId(string keyColumnName, string sql, params IDataParameter[] paramList);
 
 	    /// <summary>
 		/// Gets the insert parameter vars string.

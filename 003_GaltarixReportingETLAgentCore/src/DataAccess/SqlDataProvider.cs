@@ -1,4 +1,3 @@
-using Microsoft.Practices.TransientFaultHandling.Core;
 using System;
 using System.Collections.Generic;
 using System.Data;

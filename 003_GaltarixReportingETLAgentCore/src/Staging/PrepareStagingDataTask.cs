@@ -2,6 +2,7 @@ using Galtarix.Reporting.ETLAgent.Core.Config;
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
 using Galtarix.Reporting.ETLAgent.Core.Staging.DataTables;
 using Galtarix.Reporting.ETLAgent.Core.Threading;
+using Semaphore = Galtarix.Reporting.ETLAgent.Core.Threading.Semaphore;
 using Galtarix.Reporting.ETLAgent.Core.Util;
 using Galtarix.Reporting.Common.Logging;
 using System;
@@ -9,7 +10,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading;
 using Galtarix.Reporting.ETLAgent.Core.DorvolinException;
-using Galtarix.Reporting.ETLAgent.Core.Staging.Process;
 using Galtarix.Reporting.Integration.DTO;
 using Galtarix.Reporting.Integration.DTO.Interfaces;
 

@@ -104,7 +104,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
           ILogger fileLogger = Galtarix.Reporting.Common.Logging.LogRegistry.LoggerInstanceEx;
           fileLogger.LogWarning(GetType(),
                                 string.Format("No activitiy from service {0} for {1} seconds ... Taking over role of primary service ...", primaryServiceId, failOverTimeoutSec),
-                                (int)Galtarix.Reporting.Common.Logging.LogEvent.etlAgentFailoverError);
+                                (int)Galtarix.Reporting.Common.Logging.LogErrorCode.WarningTakingOverPrimaryRole);
           whProvider.ExecuteNonQuery(string.Format("update etl_failover set etl_agent_id = '{0}'", serviceId.Replace("'", "''")));
           whProvider.ExecuteNonQuery(string.Format("update etl_failover set dt_last_activity = {0}", sysDateFunction));
           whProvider.ExecuteNonQuery("update etl_failover set is_locked = 0");
@@ -112,7 +112,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
           IsMePrimary = true;
           fileLogger.LogInfo(GetType(),
                              "Take over role of primary service OK.",
-                             (int)Galtarix.Reporting.Common.Logging.LogEvent.etlAgentFailoverOk);
+                             (int)Galtarix.Reporting.Common.Logging.LogErrorCode.InfoTakingOverPrimaryOk);
         }
         else
         {

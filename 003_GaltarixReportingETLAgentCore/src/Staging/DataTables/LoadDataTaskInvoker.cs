@@ -36,7 +36,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Staging.DataTables
             }        
         }
 
-        public int Update(ILoadDataTask task, IDBMSProvider provider, DataTable table, string parentTable)
+        public int Update(ILoadDataTask task, IDBMSProvider provider, DataTable table, string parentTable = null)
         {
             _logger.DebugEntry(GetType(), "Update");
             try

@@ -2,7 +2,6 @@ using System;
 using Galtarix.Reporting.Common.Logging;
 using Galtarix.Reporting.ETLAgent.Core.Config;
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
-using Galtarix.Reporting.ETLAgent.Core.ServiceAgent;
 using Microsoft.Practices.TransientFaultHandling;
 
 namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Extract

@@ -1,5 +1,4 @@
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
-using Galtarix.Reporting.Logging;
 using System.Data;
 using System.Text;
 

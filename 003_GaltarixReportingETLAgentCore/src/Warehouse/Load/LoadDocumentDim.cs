@@ -1,7 +1,6 @@
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
 using Galtarix.Reporting.ETLAgent.Core.DorvolinException;
 using Galtarix.Reporting.ETLAgent.Core.Threading;
-using Galtarix.Reporting.Logging;
 using System.Data;
 using System.Text;
 

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Text;
 using System.Data.OleDb;
-using Galtarix.Reporting.ETLAgent.Core.Etl;
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
 using Galtarix.Reporting.ETLAgent.Core.Threading;
 using Galtarix.Reporting.ETLAgent.Core.DorvolinException;

@@ -1,5 +1,4 @@
 using System.Data;
-using Galtarix.Reporting.ETLAgent.Core.Etl;
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
 
 namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load

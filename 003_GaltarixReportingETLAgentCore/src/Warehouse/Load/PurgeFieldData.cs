@@ -7,14 +7,10 @@ using System.Text;
 using System.Resources;
 
 
-using Galtarix.Reporting.ETLAgent.Core.Logging;
 using Galtarix.Reporting.Common.Logging;
 using Galtarix.Reporting.Common;
-using Galtarix.Reporting.ETLAgent.Core.Configuration;
 using Galtarix.Reporting.ETLAgent.Core.DataAccess;
-using Galtarix.Reporting.ETLAgent.Core.Loadfiles;
 using Galtarix.Reporting.ETLAgent.Core.DorvolinException;
-using Galtarix.Reporting.ETLAgent.Core.Utility;
 using Galtarix.Reporting.ETLAgent.Core.Threading;
 
 namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load

@@ -21,7 +21,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Transform
         private IDBMSProvider _dbProvider = null;
         private int _etlJobKey = -1;
         private DBDataUtil _dbUtil = new DBDataUtil();
-        private Common.Logging.ILogger _logger = Common.Logging.LogRegistry.LoggerInstance;
+        private Galtarix.Reporting.Common.Logging.ILogger _logger = Galtarix.Reporting.Common.Logging.LogRegistry.LoggerInstance;
 
         public TransformKcBatchAction(IDBMSProvider dbProvider, int etlJobKey)
         {

@@ -149,6 +149,24 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             IsKeySpecified = true;
         }
 
+        /// <summary>
+        /// Not supported: the date dimension has no name column.
+        /// </summary>
+        public string GetNameColumnValue()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetNameColumnValue(string s)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNameColumnName()
+        {
+            throw new NotSupportedException();
+        }
+
         public string GetKeyColumnName()
         {
             return "date_key"; 	}

@@ -393,6 +393,24 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
 
         #region IFact Members
         /// <summary>
+        /// Not supported: the fact table has no name column.
+        /// </summary>
+        public string GetNameColumnValue()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetNameColumnValue(string s)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNameColumnName()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// GetUpdateString compares parameter names against this exact string, so it has to match
         /// the name used in GetUpdateParameters.
         /// </summary>

@@ -5,7 +5,6 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
 	using System.Text;
 	using System.Data;
  
-	using Galtarix.Reporting.ETLAgent.Core.Warehouse.Dim;
 	using Galtarix.Reporting.ETLAgent.Core.DataAccess;
 
 	internal abstract class BatchEditFactBase : IFact {

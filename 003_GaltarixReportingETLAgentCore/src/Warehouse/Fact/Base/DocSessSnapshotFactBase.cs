@@ -388,6 +388,24 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
             this.IsKeySpecified = true;
         }
 
+        /// <summary>
+        /// Not supported: the fact table has no name column.
+        /// </summary>
+        public string GetNameColumnValue()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetNameColumnValue(string s)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNameColumnName()
+        {
+            throw new NotSupportedException();
+        }
+
         public string GetKeyColumnName()
         {
             return "doc_sess_snapshot_key";

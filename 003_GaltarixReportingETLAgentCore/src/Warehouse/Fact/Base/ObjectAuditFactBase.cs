@@ -275,6 +275,24 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
             IsKeySpecified = true;
         }
         
+        /// <summary>
+        /// Not supported: the fact table has no name column.
+        /// </summary>
+        public string GetNameColumnValue()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetNameColumnValue(string s)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNameColumnName()
+        {
+            throw new NotSupportedException();
+        }
+
         public string GetKeyColumnName()
         {
             return "object_audit_key";
