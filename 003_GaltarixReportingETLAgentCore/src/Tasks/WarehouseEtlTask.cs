@@ -58,10 +58,11 @@ namespace Galtarix.Reporting.ETLAgent.Core.Tasks
             // lock.
             if (CanContinue())
             {
+              int loaded;
               try
               {
                 Staging2WhPackage etlPackage = new Staging2WhPackage(_config);
-                etlPackage.Execute();
+                loaded = etlPackage.Execute();
                 GC.Collect(3);
               }
               finally
@@ -70,7 +71,10 @@ namespace Galtarix.Reporting.ETLAgent.Core.Tasks
                 Semaphore.GetInstance().UnlockWhETL();
               }
               // Set only after a successful load, so a failed load is retried without waiting.
-              _lastRun = DateTime.Now;
+              if (loaded == 1)
+              {
+                _lastRun = DateTime.Now;
+              }
             }
           }
           else
