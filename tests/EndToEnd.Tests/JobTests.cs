@@ -23,7 +23,7 @@ namespace Galtarix.Reporting.Tests.EndToEnd
     /// The agent's data jobs on PostgreSQL with the schema that setup.sh loads, through the tasks as
     /// the start creates them, on the shipped settings file pointed at a WSA stand-in of the test's
     /// own. The messages carry ids of the test's own (the batch and document ids are GUIDs, as the
-    /// warehouse load expects), and the test removes the rows it staged.
+    /// warehouse load expects), and the test removes the rows it staged and loaded.
     /// </summary>
     public class JobTests : IDisposable
     {
@@ -75,6 +75,18 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             this.Staged("delete from batch_edit where batch_edit_id = :id", "BE-" + _id);
             this.Staged("delete from admin_action where admin_action_id = :id", "AA-" + _id);
             this.Staged("delete from workstation where machine_name = :id", "PC-" + _id);
+            const string OfBatch = " where batch_key in (select batch_key from batch_dim where batch_id = :id)";
+            foreach (string fact in new[] { "batch_accum_fact", "batch_field_fact", "batch_sess_snapshot_fact", "doc_sess_snapshot_fact", "doc_accum_fact", "field_accum_fact", "field_aggregate_fact" })
+                this.InWarehouse("delete from " + fact + OfBatch, _id);
+            this.InWarehouse("delete from doc_export_fact where doc_key in (select doc_key from doc_dim where doc_id = :id)", _doc);
+            this.InWarehouse("delete from object_audit_fact where machine_key in (select machine_key from machine_dim where machine_name = :id)", "PC-" + _id);
+            this.InWarehouse("delete from batch_edit_fact where batch_edit_id = :id", "BE-" + _id);
+            this.InWarehouse("delete from admin_audit_fact where admin_audit_id = :id", "AA-" + _id);
+            this.InWarehouse("delete from page_dim where page_id = :id", "P-" + _id);
+            this.InWarehouse("delete from doc_dim where doc_id = :id", _doc);
+            this.InWarehouse("delete from batch_dim where batch_id = :id", _id);
+            this.InWarehouse("delete from field_dim where field_name = :id", "Amount-" + _id);
+            this.InWarehouse("delete from machine_dim where machine_name = :id", "PC-" + _id);
             _staging.CloseConnection();
             _warehouse.CloseConnection();
         }
@@ -244,9 +256,11 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             Assert.True(Semaphore.GetInstance().IsMePrimary);
         }
 
+        /// <summary>Counts the warehouse rows, or runs the given delete.</summary>
         private int InWarehouse(string fromWhere, string id)
         {
-            return _warehouse.ExecuteScalarInt("select count(*) from " + fromWhere, _warehouse.CreateParameter("id", id));
+            var parameter = _warehouse.CreateParameter("id", id);
+            return fromWhere.StartsWith("delete") ? _warehouse.ExecuteNonQuery(fromWhere, parameter) : _warehouse.ExecuteScalarInt("select count(*) from " + fromWhere, parameter);
         }
 
         /// <summary>Counts the staged rows, or runs the given delete.</summary>
