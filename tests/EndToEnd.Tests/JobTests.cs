@@ -149,9 +149,9 @@ namespace Galtarix.Reporting.Tests.EndToEnd
 
             Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(_config).Execute());
 
-            Assert.Equal(0, this.Staged("kc_batch_action where etl_job_status = 1 and session_kc_batch_id = :id", _id));
-            Assert.Equal(0, this.Staged("batch_edit where etl_job_status = 1 and session_kc_batch_id = :id", _id));
-            Assert.Equal(0, this.Staged("admin_action where etl_job_status = 1 and admin_action_id = :id", "AA-" + _id));
+            Assert.Equal(1, this.Staged("kc_batch_action where etl_job_status = 2 and session_kc_batch_id = :id", _id));
+            Assert.Equal(1, this.Staged("batch_edit where etl_job_status = 2 and session_kc_batch_id = :id", _id));
+            Assert.Equal(1, this.Staged("admin_action where etl_job_status = 2 and admin_action_id = :id", "AA-" + _id));
             const string Batch = " join batch_dim b on b.batch_key = f.batch_key where b.batch_id = :id";
             const string Doc = " join doc_dim d on d.doc_key = f.doc_key where d.doc_id = :id";
             Assert.Equal(1, this.InWarehouse("batch_dim f where batch_id = :id", _id));
