@@ -113,17 +113,25 @@ namespace Galtarix.Reporting.Tests.EndToEnd
         }
 
         [Fact]
-        public void AMessageAlreadyStagedIsDiscardedAndConfirmed()
+        public void AMessageSentAgainIsDiscardedWhileStagedAndFlaggedAsADuplicateOnceLoaded()
         {
             this.Queue("kc_batch_action");
             this.RunMqStaging();
             this.Queue("kc_batch_action");
-
             this.RunMqStaging();
 
             Assert.Equal(1, this.Staged("kc_batch_action where kc_batch_action_id = :id", "KBA-" + _id));
             Assert.Equal(1, this.Staged("status_kc_doc where kc_doc_id = :id", _doc));
             Assert.Empty(Directory.GetFiles(_folder, "*.xml"));
+
+            // Loaded, and its staged rows deleted as old: sent again, it is staged, and the warehouse job flags it.
+            Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(this.Settings("DeleteStagingDataOlderThanDays", "1")).Execute());
+            this.Queue("kc_batch_action");
+            this.RunMqStaging();
+            Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(_config).Execute());
+
+            Assert.Equal(1, this.Staged("kc_batch_action where etl_job_status = 3 and kc_batch_action_id = :id", "KBA-" + _id));
+            Assert.Equal(1, this.InWarehouse("batch_sess_snapshot_fact f where batch_sess_id = :id", "KBA-" + _id));
         }
 
         /// <summary>A batch action without an id cannot be loaded: it stays queued for a later run.</summary>
