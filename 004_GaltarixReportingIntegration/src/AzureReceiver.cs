@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using Azure;
 using Azure.Storage.Queues;
 using Azure.Storage.Queues.Models;
 using Microsoft.Practices.TransientFaultHandling;
@@ -78,8 +79,24 @@ namespace Galtarix.Reporting.Integration
                     _retryPolicy.ExecuteAction(() => _quarantine.CreateIfNotExists());
                     _retryPolicy.ExecuteAction(() => _quarantine.SendMessage(text));
                 }
-                _retryPolicy.ExecuteAction(() => _queue.DeleteMessage(idAndReceipt[0], idAndReceipt[1]));
+                _retryPolicy.ExecuteAction(() => Delete(idAndReceipt[0], idAndReceipt[1]));
                 Texts.TryRemove(idAndReceipt[0], out text);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A retried delete whose first try went through, though its answer was lost, finds the
+        /// message gone: that counts as deleted.
+        /// </summary>
+        private bool Delete(string messageId, string popReceipt)
+        {
+            try
+            {
+                _queue.DeleteMessage(messageId, popReceipt);
+            }
+            catch (RequestFailedException e) when (e.Status == 404)
+            {
             }
             return true;
         }
