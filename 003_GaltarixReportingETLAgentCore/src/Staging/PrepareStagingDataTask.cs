@@ -748,7 +748,7 @@ where admin_action_id = existing_record_id";
                 }
                 else 
                 {
-                    _logger.LogError(this.GetType(), "Unknown XML type {0} - ignoring record ...");
+                    _logger.LogError(this.GetType(), "Unknown XML type {0} - ignoring record ...", item == null ? "null" : item.GetType().FullName);
                 }
 
                 // Changes are accepted every 1000 messages. For example, 2500 messages commit
