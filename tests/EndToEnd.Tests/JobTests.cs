@@ -134,6 +134,24 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             Assert.Equal(1, this.InWarehouse("batch_sess_snapshot_fact f where batch_sess_id = :id", "KBA-" + _id));
         }
 
+        /// <summary>A confirmation that failed waits in wsa_confirm_retry and goes through on the next run.</summary>
+        [Fact]
+        public void AFailedConfirmationIsRetriedOnTheNextRun()
+        {
+            this.Queue("admin_action");
+            IDataReceiver receiver = new DBProviderFactory(_config).GetWSAReceiver()[0];
+            List<object> data;
+            List<string> ids;
+            receiver.Receive(out data, out ids);
+            receiver.SetupConfirmRetry(ids);
+            Assert.Equal(1, this.Staged("wsa_confirm_retry where correl_id = :id", ids[0]));
+
+            this.RunMqStaging();
+
+            Assert.Equal(0, this.Staged("wsa_confirm_retry where correl_id = :id", ids[0]));
+            Assert.Empty(Directory.GetFiles(_folder, "*.xml"));
+        }
+
         /// <summary>A batch action without an id cannot be loaded: it stays queued for a later run.</summary>
         [Fact]
         public void AMessageThatCannotBeLoadedIsDelayed()
