@@ -378,6 +378,9 @@ namespace Galtarix.SAL.Client
             SALicSrvExceptionWcf wcfEx = null;
             this.m_oWsdlService.GetLicSrvKeyWithException(user, debugName,
                 ref newBindInfo.token, ref bKeySpecified, ref oGuid, ref wcfEx);
+            if (wcfEx != null)
+                throw new Galtarix.SAL.Inf.SALicSrvException(
+                    wcfEx.Source, wcfEx.Error, (Galtarix.SAL.Inf.SALicClientErrResponseEnum)wcfEx.ClientResponse, wcfEx.Message, "");
             newBindInfo.serverboot = new Guid(oGuid);
 
             // Add would throw on a duplicate user. The ContainsKey check above and the Remove
