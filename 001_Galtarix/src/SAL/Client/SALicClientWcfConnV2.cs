@@ -115,6 +115,7 @@ namespace Galtarix.SAL.Client
             catch (WebException exp)
             {
                 var respWeb = exp.Response as HttpWebResponse;
+                webResp = respWeb;
                 if (respWeb != null)
                 {
                     // 404 = License server < 2.8.0; this is an expected possibility and allowed.
