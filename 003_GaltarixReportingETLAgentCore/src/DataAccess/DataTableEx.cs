@@ -27,13 +27,14 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
             {
                 foreach (DataRow row in this.Rows)
                 {
+                    if (row.RowState == DataRowState.Deleted) continue;
                     var textFieldsLimitations = _restrictionsRegistry.GetTextLimitationsForTable(TableName);
                     foreach (KeyValuePair<string, int> kv in textFieldsLimitations)
                     {
-                        if (row[kv.Key].GetType() == typeof(string))
+                        if (Columns.Contains(kv.Key) && row[kv.Key].GetType() == typeof(string))
                         {
                             string rowValue = (string)row[kv.Key];
-                            if (rowValue.Length > kv.Value)
+                            if (kv.Value >= 0 && rowValue.Length > kv.Value)
                             {
                                 _logger.LogWarning(this.GetType(),
                                                    String.Format("Table '{0}', field '{1}': value '{2}' will be truncated to {3} symbols.", TableName, kv.Key, rowValue, kv.Value));
