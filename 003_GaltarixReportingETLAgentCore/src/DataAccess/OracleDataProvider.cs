@@ -469,8 +469,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         }
 
         /// <summary>
-        /// A SQL NULL comes back as DBNull, not null, and Convert.ToInt32 throws on it. Only a
-        /// query with no rows gives null here.
+        /// A SQL NULL comes back as DBNull, not null, so it is checked as well. A query with no
+        /// rows or a SQL NULL gives null here.
         /// </summary>
         public int? ExecuteScalarIntNullable(string sql, IDataParameter param)
         {
@@ -482,7 +482,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
                 cmd.Parameters.Add(param);
                 object result = cmd.ExecuteScalar();
                 int? val = null;
-                if (result != null)
+                if (result != null && result != DBNull.Value)
                 {
                     val = Convert.ToInt32(result);
                 }
@@ -670,7 +670,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
                 case ("System.Single"): //float 
                     return "REAL";
                 case ("System.Int64"):
-                    return ("BIGINT");
+                    return ("NUMBER(19)");
                 case ("System.Int16"):
                 case ("System.Int32"):
                 case ("System.Boolean"):
@@ -679,7 +679,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
                     return ("DATE");
                 case ("System.Byte[]"):
                     // This also uses -1 for an unknown length, with a default of 16 bytes.
-                    return "binary(" + ((columnSize == -1) ? 16 : columnSize).ToString() + ")";
+                    return "RAW(" + ((columnSize == -1) ? 16 : columnSize).ToString() + ")";
                 default:
                     throw new Exception(type + " not implemented.");
             }
