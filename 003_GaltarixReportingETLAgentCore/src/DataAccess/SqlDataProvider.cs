@@ -310,7 +310,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
 
             // The command is passed as the async state so the completing side can retrieve it and
             // call EndExecuteNonQuery.
-            return cmd.BeginExecuteNonQuery(null, cmd);
+            return cmd.BeginExecuteNonQuery(callback, cmd);
         }
 
         public int ExecuteSP(string sql, IDataParameter[] paramList)
@@ -403,9 +403,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
 
         public IDataParameter CreateParameter(string name, int? value)
         {
-            // A null int gives Value null, which SqlClient treats as an unset value rather than
-            // DBNull.
-            IDataParameter param = new SqlParameter(name, SqlDbType.Int) { Value = value };
+            // A null int is sent as DBNull, since SqlClient treats a null Value as an unset value.
+            IDataParameter param = new SqlParameter(name, SqlDbType.Int) { Value = (object)value ?? DBNull.Value };
             return param;
         }
 
@@ -575,7 +574,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         string SQLGetType(DataColumn column)
         {
             // DataColumn exposes no precision or scale, so every decimal is typed with precision
-            // 10 and scale 2, which maps to REAL.
+            // 10 and scale 2, which maps to DECIMAL(10,2).
             return SQLGetType(column.DataType, column.MaxLength, 10, 2);
         }
 
@@ -592,12 +591,13 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
                         : string.IsNullOrEmpty(_collation) ? string.Format("NVARCHAR({0})", columnSize) : string.Format("NVARCHAR({0}) COLLATE {1}", columnSize, _collation));
                 case "System.Decimal":
                     if (numericScale > 0)
-                        return "REAL";
+                        return string.Format("DECIMAL({0},{1})", numericPrecision, numericScale);
                     else if (numericPrecision > 10)
                         return "BIGINT";
                     else
                         return "INT";
                 case "System.Double":
+                    return "FLOAT";
                 case "System.Single":
                     return "REAL";
                 case "System.Int64":
