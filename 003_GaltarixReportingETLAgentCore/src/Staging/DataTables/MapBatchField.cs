@@ -47,11 +47,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Staging.DataTables
             row["kc_batch_action_key"] = _dataUtil.GetKeyOrDef(_o.KcBatchActionKey);
             row["parent_alt_key"] = _dataUtil.GetStringOrDef(_o.ParentAltKey);
             row["field_name"] = _dataUtil.GetStringOrDef(_o.FieldName);
-            // Values over 1024 characters are cut to 1024. FieldValue is read directly here, so a
-            // null value throws before the default helper is reached.
-            int maxlngth = _o.FieldValue.Length <= 1024 ? _o.FieldValue.Length : 1024;
+            // Values over 1024 characters are cut to 1024. The length is taken from the value
+            // returned by the default helper.
+            string fieldValue = _dataUtil.GetStringOrDef(_o.FieldValue);
+            int maxlngth = fieldValue.Length <= 1024 ? fieldValue.Length : 1024;
             // For example, a 1500-character value keeps only its first 1024 characters.
-            row["field_value"] = _dataUtil.GetStringOrDef(_o.FieldValue).Substring(0, maxlngth);
+            row["field_value"] = fieldValue.Substring(0, maxlngth);
             #endregion
 
             return row;
