@@ -855,6 +855,7 @@ where admin_action_id = existing_record_id";
             t_change_details_doc_act.Clear();
             t_change_details_page_act.Clear();
             t_change_details_field_act.Clear();
+            t_change_details_general_act.Clear();
             t_workstations.Clear();
             t_admin_action.Clear();
 
