@@ -89,17 +89,19 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
       else // fail over ... or standby...continue
       {
         _logger.LogInfo(GetType(), "Checking current primary service last activity ...");
-        IDataReader dr = whProvider.Select("select dt_last_activity from etl_failover where etl_failover_key = 1");
+        IDataReader dr = whProvider.Select(string.Format("select dt_last_activity, {0} as db_now from etl_failover where etl_failover_key = 1", sysDateFunction));
         // MaxValue when no row is found makes the elapsed time negative, so no takeover happens.
         DateTime lastActivity = DateTime.MaxValue;
+        DateTime dbNow = DateTime.Now;
         if (dr.Read())
         {
           lastActivity = _dbUtil.GetDateOrDef(dr["dt_last_activity"]);
+          dbNow = _dbUtil.GetDateOrDef(dr["db_now"]);
         }
         dr.Close();
-        // The stored database time is compared with this host's local clock, so clock skew shifts
-        // the takeover point.
-        if ((DateTime.Now - lastActivity).TotalSeconds > failOverTimeoutSec)
+        // The stored database time is compared with the database clock, so host clock skew does
+        // not shift the takeover point.
+        if ((dbNow - lastActivity).TotalSeconds > failOverTimeoutSec)
         {
           ILogger fileLogger = Galtarix.Reporting.Common.Logging.LogRegistry.LoggerInstanceEx;
           fileLogger.LogWarning(GetType(),
@@ -152,6 +154,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
       else
       {
         _logger.LogInfo(GetType(), "Skipping check out ... ");
+        whProvider.RollbackWork();
       }
     }
 
@@ -194,8 +197,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
       _logger.DebugEntry(GetType(), "Mq2StagingGetLock");
 
       bool retVal = false;
-      // The warehouse flag is read outside the monitor; the staging task gives up instead of
-      // waiting and retries next run.
+      // The warehouse flag is read outside the monitor and again inside it; the staging task gives
+      // up instead of waiting and retries next run.
       if (IsWhETLLocked())
       {
         _logger.LogInfo(GetType(), "ETL is currently busy ... waiting for next iteration ...");
@@ -210,9 +213,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
           Monitor.Enter(_schlussel, ref lockTaken);
           _logger.LogInfo(GetType(), "Thread lock OK ...");
 
-          _logger.LogDebug(GetType(), "Mq2StagingGetLock lock OK ...");
-          this._isMq2StagingLocked = true;
-          retVal = true;
+          if (!IsWhETLLocked())
+          {
+            _logger.LogDebug(GetType(), "Mq2StagingGetLock lock OK ...");
+            this._isMq2StagingLocked = true;
+            retVal = true;
+          }
         }
         finally
         {
