@@ -23,6 +23,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             // The same ordering applies here: assign the default text first, then clear its flag.
             ContextText = "Not set";
             IsContextTextSpecified = false;
+            Key = -1;
         }
 
         private int Key { get; set;}
