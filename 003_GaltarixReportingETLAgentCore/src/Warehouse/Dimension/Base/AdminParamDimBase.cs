@@ -143,6 +143,9 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
                         provider.FormatParamPlaceHolder(par.ParameterName));
                 }
             }
+            // With no set items, assign the key column to itself so the set list is not empty.
+            if (sql[sql.Length - 1] != ',')
+                sql.Append(GetKeyColumnName() + " = " + GetKeyColumnName() + ",");
             // Drops the trailing comma after the last set item.
             return sql.ToString().Remove(sql.Length - 1) + where;
         }
