@@ -19,6 +19,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             // is assigned.
             AdminTextKey = -1;
             IsAdminTextKeySpecified = false;
+            Key = -1;
             // Assign the default text first, then clear its flag, for the same reason.
             ActionText = "Not set";
             IsActionTextSpecified = false;
@@ -144,6 +145,9 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
                         provider.FormatParamPlaceHolder(par.ParameterName));
                 }
             }
+            // With no other column to set, the key is assigned to itself so the statement stays valid.
+            if (sql[sql.Length - 1] != ',')
+                sql.Append(GetKeyColumnName() + " = " + GetKeyColumnName() + ",");
             // Drops the trailing comma after the last set item.
             return sql.ToString().Remove(sql.Length - 1) + where;
         }
