@@ -36,6 +36,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             IsDayNumberOfMonthSpecified = false;
             EtlJobKey = -1;
             IsEtlJobKeySpecified = false;
+            Key = -1;
         }
 
         /// <summary>
