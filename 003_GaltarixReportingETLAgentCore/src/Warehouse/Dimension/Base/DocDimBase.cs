@@ -1114,6 +1114,10 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
                         provider.FormatParamPlaceHolder(param.ParameterName));
             }
 
+            // With no SET item, doc_id is assigned to itself so the statement stays valid.
+            if (updateString[updateString.Length - 1] != ',')
+                updateString.Append(string.Format("{0} = {0},", GetNameColumnName()));
+
             // This drops the final character, which is the trailing comma after the last SET item.
             // Example: "update doc_dim set doc_id = @doc_id," + " where doc_key = @doc_key "
             // becomes "update doc_dim set doc_id = @doc_id where doc_key = @doc_key ".
