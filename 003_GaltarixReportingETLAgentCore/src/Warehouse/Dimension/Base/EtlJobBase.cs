@@ -213,8 +213,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
       var rv = table.NewRow();
       rv["etl_job_key"] = Key;
       rv["etl_status"] = EtlStatus;
-      rv["etl_start_time"] = EtlStartTime;
-      rv["etl_end_time"] = EtlEndTime;
+      rv["etl_start_time"] = (object)EtlStartTime ?? DBNull.Value;
+      rv["etl_end_time"] = (object)EtlEndTime ?? DBNull.Value;
       rv["etl_server_name"] = EtlServerName;
 
       table.Rows.Add(rv);
@@ -235,12 +235,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
 
       if (IsEtlStartTimeSpecified)
       {
-        row["etl_start_time"] = EtlStartTime;
+        row["etl_start_time"] = (object)EtlStartTime ?? DBNull.Value;
       }
 
       if (IsEtlEndTimeSpecified)
       {
-        row["etl_end_time"] = EtlEndTime;
+        row["etl_end_time"] = (object)EtlEndTime ?? DBNull.Value;
       }
 
       if (IsEtlServerNameSpecified)
