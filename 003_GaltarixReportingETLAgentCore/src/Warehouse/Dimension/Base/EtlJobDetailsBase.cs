@@ -240,8 +240,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
       rv["etl_job_key"] = EtlJobKey;
       rv["etl_task_name"] = EtlTaskName;
       rv["task_status"] = TaskStatus;
-      rv["task_start_time"] = TaskStartTime;
-      rv["task_end_time"] = TaskEndTime;
+      rv["task_start_time"] = (object)TaskStartTime ?? DBNull.Value;
+      rv["task_end_time"] = (object)TaskEndTime ?? DBNull.Value;
 
       table.Rows.Add(rv);
       return rv;
@@ -271,12 +271,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
 
       if (IsTaskStartTimeSpecified)
       {
-        row["task_start_time"] = TaskStartTime;
+        row["task_start_time"] = (object)TaskStartTime ?? DBNull.Value;
       }
 
       if (IsTaskEndTimeSpecified)
       {
-        row["task_end_time"] = TaskEndTime;
+        row["task_end_time"] = (object)TaskEndTime ?? DBNull.Value;
       }
     }
 
