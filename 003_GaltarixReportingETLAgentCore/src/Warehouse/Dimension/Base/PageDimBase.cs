@@ -117,6 +117,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             // Set through the property setter like the others, which raises
             // IsOriginalPageIdSpecified.
             OriginalPageId = "Not set";
+            IsOriginalPageIdSpecified = false;
 
             ProductKey = -1;
             IsProductKeySpecified = false;
@@ -369,7 +370,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
                     "dt_last_class_datetime, reviewed_date_key, " +
                     "reviewed_time_key, review_user_key, " +
                     "dt_last_review_datetime, is_exported, " +
-                    "etl_job_key, product_key) " +
+                    "etl_job_key, original_page_id, product_key) " +
                     "values (" + provider.GetInsertParameterVarsString(paramList) + ") ";
         }
 
