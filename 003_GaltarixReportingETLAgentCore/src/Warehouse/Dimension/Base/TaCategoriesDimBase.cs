@@ -214,8 +214,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
         public int GetKey()
         {
             // While the key is unset, this relies on CategoryName. With the default null name,
-            // ContainsKey throws ArgumentNullException instead of returning -1.
-            return Key != -1 ? Key : DimensionLookupRegistry.TaCategoriesDimRegistry.ContainsKey(GetNameColumnValue()) ? DimensionLookupRegistry.TaCategoriesDimRegistry[GetNameColumnValue()] : -1;
+            // it returns -1.
+            return Key != -1 ? Key : GetNameColumnValue() != null && DimensionLookupRegistry.TaCategoriesDimRegistry.ContainsKey(GetNameColumnValue()) ? DimensionLookupRegistry.TaCategoriesDimRegistry[GetNameColumnValue()] : -1;
         }
 
 		public DataRow MapNewDataRow(DataTable table)
