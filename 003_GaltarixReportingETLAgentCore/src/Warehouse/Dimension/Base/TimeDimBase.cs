@@ -49,12 +49,14 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             IsFullTimeSpecified = false;
             EtlJobKey = -1;
             IsEtlJobKeySpecified = false;
+            Key = -1;
+            IsKeySpecified = false;
         }
 
         #region Properties
 
         /// <summary>
-        /// This is set only by SetKeyValue. Inserts, row mapping and update parameters all use
+        /// Apart from its -1 default, this is set only by SetKeyValue. Inserts, row mapping and update parameters all use
         /// TimeKey instead.
         /// </summary>
         private int Key { get; set; }
