@@ -506,7 +506,7 @@ create table batch_sess_snapshot_fact (
     pages_added_num integer,
     docs_added_num integer,
     ta_job_id bytea,
-    ta_node_id varchar(255),
+    ta_node_id smallint,
     ta_embedded_process_count smallint,
     ta_classification_group_key smallint
 );

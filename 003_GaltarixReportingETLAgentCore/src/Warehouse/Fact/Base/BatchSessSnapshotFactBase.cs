@@ -1740,7 +1740,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
                             rv.Columns.Add("pages_added_num", typeof(int));
                             rv.Columns.Add("docs_added_num", typeof(int));
                             rv.Columns.Add("ta_job_id", typeof(byte[]));
-                            rv.Columns.Add("ta_node_id", typeof(string));
+                            rv.Columns.Add("ta_node_id", typeof(short));
                             rv.Columns.Add("ta_embedded_process_count", typeof(short));
                             // This column's type is set separately from the constrained schema, so
                             // the two schema methods must be kept in step by hand when a column
