@@ -617,12 +617,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
             row["dt_end_datetime"] = this.DtEndDatetime;
             row["session_type"] = this.SessionType;
             row["key_strok_num"] = this.KeyStrokNum;
-            row["ms_in_ocr"] = this.MsInOcr;
-            row["ms_in_extr"] = this.MsInExtr;
-            row["ms_in_class"] = this.MsInClass;
+            row["ms_in_ocr"] = (object)this.MsInOcr ?? DBNull.Value;
+            row["ms_in_extr"] = (object)this.MsInExtr ?? DBNull.Value;
+            row["ms_in_class"] = (object)this.MsInClass ?? DBNull.Value;
             row["doc_sess_duration_ms"] = this.DocSessDurationMs;
-            row["is_confly_classified"] = this.IsConflyClassified;
-            row["class_confidence_perc"] = this.ClassConfidencePerc;
+            row["is_confly_classified"] = (object)this.IsConflyClassified ?? DBNull.Value;
+            row["class_confidence_perc"] = (object)this.ClassConfidencePerc ?? DBNull.Value;
             row["page_num"] = this.PageNum;
             row["field_num"] = this.FieldNum;
             row["etl_job_key"] = this.EtlJobKey;
@@ -686,15 +686,15 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
             }
             if (IsMsInOcrSpecified)
             {
-                 row["ms_in_ocr"] = this.MsInOcr;
+                 row["ms_in_ocr"] = (object)this.MsInOcr ?? DBNull.Value;
             }
             if (IsMsInExtrSpecified)
             {
-                 row["ms_in_extr"] = this.MsInExtr;
+                 row["ms_in_extr"] = (object)this.MsInExtr ?? DBNull.Value;
             }
             if (IsMsInClassSpecified)
             {
-                 row["ms_in_class"] = this.MsInClass;
+                 row["ms_in_class"] = (object)this.MsInClass ?? DBNull.Value;
             }
             if (IsDocSessDurationMsSpecified)
             {
@@ -702,11 +702,11 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Fact.Base
             }
             if (IsIsConflyClassifiedSpecified)
             {
-                 row["is_confly_classified"] = this.IsConflyClassified;
+                 row["is_confly_classified"] = (object)this.IsConflyClassified ?? DBNull.Value;
             }
             if (IsClassConfidencePercSpecified)
             {
-                 row["class_confidence_perc"] = this.ClassConfidencePerc;
+                 row["class_confidence_perc"] = (object)this.ClassConfidencePerc ?? DBNull.Value;
             }
             if (IsPageNumSpecified)
             {
