@@ -389,8 +389,7 @@ internal class LoadDocumentDim : LoadDataTaskBase, ILoadDataTask
 
         StringBuilder MergeQuery = new();
 
-        // On Oracle, product_key is written only while the stored value is still -1. After that,
-        // the first real product is kept.
+        // On Oracle, product_key takes any staged value other than -1, as on SQL Server.
         MergeQuery.Append(" then update set " +
             // doc_dim.tsf_class_key Name of the most recent TSF class Autoclass/Review sessions Update in this dimension only. Select * from tsf_class_dim where tsf_class_id = x
             "doc_dim.tsf_class_key = CASE WHEN (new.tsf_class_key != -1) THEN new.tsf_class_key ELSE doc_dim.tsf_class_key END, " +
@@ -417,7 +416,7 @@ internal class LoadDocumentDim : LoadDataTaskBase, ILoadDataTask
             // doc_dim.group_value_key group_value Autoclass/Review sessions Update in this dimension only.
             "doc_dim.group_value_key = CASE WHEN (new.group_value_key != -1) THEN new.group_value_key ELSE doc_dim.group_value_key END, " +
             "doc_dim.original_doc_id = CASE WHEN (new.original_doc_id !='Not set') THEN new.original_doc_id ELSE doc_dim.original_doc_id END, " +
-            "doc_dim.product_key = CASE WHEN (doc_dim.product_key = -1) THEN new.product_key ELSE doc_dim.product_key END, " +
+            "doc_dim.product_key = CASE WHEN (new.product_key != -1) THEN new.product_key ELSE doc_dim.product_key END, " +
             "doc_dim.etl_job_key = {2} " +
             // note: this is common for all review/autoclass/
             "where new.dt_last_proc_datetime > doc_dim.dt_last_proc_datetime and new.action_type = 0 ");
