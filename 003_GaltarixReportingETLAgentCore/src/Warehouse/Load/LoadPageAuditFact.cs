@@ -167,7 +167,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
             }
 
-            return rowsAffected;
+            return inserted;
         }
         #endregion
     }
