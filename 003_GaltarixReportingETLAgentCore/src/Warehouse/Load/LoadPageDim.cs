@@ -355,6 +355,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
             sb.Append("batch_key = new.batch_key, ");
             sb.Append("doc_key = new.doc_key, ");
             sb.Append("is_exported = new.is_exported, ");
+            sb.Append("etl_job_key = {2}, ");
             // A staged value of -1 means no class is known, so the stored class is kept.
             sb.Append("tsf_class_key = CASE WHEN (new.tsf_class_key!= -1) THEN new.tsf_class_key ELSE page_dim.tsf_class_key END, ");
             // The 'Not set' marker keeps the stored original_page_id. Any other value replaces it.
@@ -384,6 +385,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
             sb.Append("is_exported = new.is_exported, ");
             sb.Append("tsf_class_key = CASE WHEN (new.tsf_class_key!= -1) THEN new.tsf_class_key ELSE page_dim.tsf_class_key END, ");
             sb.Append("doc_key = new.doc_key, ");
+            sb.Append("etl_job_key = {2}, ");
             sb.Append("original_page_id = CASE WHEN (new.original_page_id != 'Not set') THEN new.original_page_id ELSE page_dim.original_page_id END, ");
             sb.Append("product_key = CASE WHEN (page_dim.product_key = -1) THEN new.product_key ELSE page_dim.product_key END ");
             return sb;
