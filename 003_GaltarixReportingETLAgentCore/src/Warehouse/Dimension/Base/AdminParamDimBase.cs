@@ -22,6 +22,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             // Assign the default text first, then clear its flag, for the same reason.
             ParamText = "Not set";
             IsParamTextSpecified = false;
+            Key = -1;
         }
 
         private int Key { get; set;}

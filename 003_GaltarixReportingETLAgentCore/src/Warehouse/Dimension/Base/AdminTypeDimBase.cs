@@ -25,6 +25,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Dimension.Base
             // is set explicitly.
             ParamNum = 0;
             IsParamNumSpecified = false;
+            Key = -1;
         }
 
         private int Key { get; set;}
