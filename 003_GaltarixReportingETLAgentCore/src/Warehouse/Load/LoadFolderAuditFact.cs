@@ -147,7 +147,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
             }
 
 
-            return rowsAffected;
+            return inserted;
         }
         #endregion
     }
