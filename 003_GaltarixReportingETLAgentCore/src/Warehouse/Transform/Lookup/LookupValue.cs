@@ -343,7 +343,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Transform.Lookup
                         string paramCaption = paramRec.ParameterName;
                         // The limit is matched on the parameter name, so it only applies where the
                         // parameter name equals the key in the limits dictionary.
-                        if (tableFieldsLengths.ContainsKey(paramCaption) && tableFieldsLengths[paramCaption] < paramValStr.Length)
+                        if (tableFieldsLengths.ContainsKey(paramCaption) && tableFieldsLengths[paramCaption] >= 0 && tableFieldsLengths[paramCaption] < paramValStr.Length)
                         {
                             _logger.LogWarning(GetType(),
                                String.Format(
