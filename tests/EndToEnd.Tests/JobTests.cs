@@ -68,8 +68,8 @@ namespace Galtarix.Reporting.Tests.EndToEnd
                 this.Staged("delete from " + table + " where status_kc_doc_key in (select status_kc_doc_key from status_kc_doc where kc_doc_id = :id)", _doc);
             this.Staged("delete from status_kc_doc where kc_doc_id = :id", _doc);
             foreach (string table in new[] { "batch_field", "folder" })
-                this.Staged("delete from " + table + " where parent_alt_key = :id", "KBA-" + _id);
-            this.Staged("delete from kc_batch_action where kc_batch_action_id = :id", "KBA-" + _id);
+                this.Staged("delete from " + table + " where parent_alt_key like :id", "KBA-" + _id + "%");
+            this.Staged("delete from kc_batch_action where kc_batch_action_id like :id", "KBA-" + _id + "%");
             foreach (string kind in new[] { "batch", "folder", "doc", "page", "field", "general" })
                 this.Staged("delete from change_details_" + kind + "_act where parent_alt_key = :id", "BE-" + _id);
             this.Staged("delete from batch_edit where batch_edit_id = :id", "BE-" + _id);
@@ -209,6 +209,36 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             Assert.Equal(0, this.Staged("batch_edit where session_kc_batch_id = :id", _id));
             Assert.Equal(0, this.Staged("admin_action where admin_action_id = :id", "AA-" + _id));
             Assert.Equal(0, this.InWarehouse("field_accum_fact f" + Doc, _doc));
+        }
+
+        /// <summary>A batch field sent without a value is staged with the value "Not set".</summary>
+        [Fact]
+        public void ABatchFieldWithoutAValueIsStaged()
+        {
+            this.Queue("kc_batch_action");
+            string file = Directory.GetFiles(_folder, "*.xml")[0];
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<fie_val>42</fie_val></bat_fie>", "</bat_fie>"));
+
+            this.RunMqStaging();
+
+            Assert.Equal(1, this.Staged("batch_field where field_value = 'Not set' and parent_alt_key = :id", "KBA-" + _id));
+        }
+
+        /// <summary>A later session of a loaded batch updates its page, with the job key of the run that loads it.</summary>
+        [Fact]
+        public void AReloadedPageTakesTheJobKeyOfTheRunThatLoadsIt()
+        {
+            this.Queue("kc_batch_action");
+            this.RunMqStaging();
+            Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(_config).Execute());
+            this.Queue("kc_batch_action");
+            string file = Directory.GetFiles(_folder, "*.xml")[0];
+            File.WriteAllText(file, File.ReadAllText(file).Replace("KBA-" + _id, "KBA-" + _id + "-2").Replace("T10:05:00", "T11:05:00"));
+            this.RunMqStaging();
+
+            Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(_config).Execute());
+
+            Assert.Equal(1, this.InWarehouse("page_dim p join batch_sess_snapshot_fact f on f.batch_key = p.batch_key and f.etl_job_key = p.etl_job_key where f.batch_sess_id = :id", "KBA-" + _id + "-2"));
         }
 
         [Fact]
