@@ -28,7 +28,7 @@ namespace Oracle.DataAccess.Client
         private static readonly Tuple<Regex, string>[] Rules =
         {
             Rule(@"\b(\w+)\.nextval\b", "nextval('$1')"),
-            Rule(@"\bsystimestamp\b", "current_timestamp"),
+            Rule(@"\bsystimestamp\b", "localtimestamp"),
             Rule(@"\s+from\s+dual\b", string.Empty),
             Rule(@"\bnvl\s*\(", "coalesce("),
             Rule(@"\bbitand\s*\(\s*([\w.]+)\s*,\s*([\w.]+)\s*\)", "($1 & $2)"),
