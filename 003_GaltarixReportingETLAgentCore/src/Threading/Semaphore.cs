@@ -19,7 +19,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
     private static Semaphore _instance = new Semaphore();
 
     private bool _isMq2StagingLocked;
-    private bool _isWhWTLLocked;
+    private bool _isWhETLLocked;
     private bool _isManualServiceStopRequested;
     private object _schlussel = new object();
     private ILogger _logger = LogRegistry.LoggerInstance;
@@ -182,7 +182,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
 
         _logger.LogInfo(GetType(), "ETL Lock OK ...  ");
 
-        this._isWhWTLLocked = true;
+        this._isWhETLLocked = true;
       }
       finally
       {
@@ -237,12 +237,12 @@ namespace Galtarix.Reporting.ETLAgent.Core.Threading
 
     public void UnlockWhETL()
     {
-      this._isWhWTLLocked = false;
+      this._isWhETLLocked = false;
     }
 
     public bool IsWhETLLocked()
     {
-      return this._isWhWTLLocked;
+      return this._isWhETLLocked;
     }
 
     /// <summary>
