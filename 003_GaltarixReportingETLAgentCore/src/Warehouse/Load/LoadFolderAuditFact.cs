@@ -68,8 +68,6 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
         /// <returns>Number of rows inserted into the OBJECT_AUDIT_FACT records.</returns>
         public int PerformUpdates()
         {
-            int rowsAffected = 0;
-
             int inserted = 0;
             
             // With no staged rows the whole method is skipped and returns 0, so no merge or insert
@@ -96,9 +94,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb.Append("when matched then update set ");
                 sb.Append("tmp.batch_key = new.batch_key ");
 
-                // rowsAffected adds up the merge count and the insert count, so the return value
-                // can be larger than the number of facts inserted.
-                rowsAffected += inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
 
                 // update folder key
@@ -142,7 +138,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb.Append("batch_key, folder_key, doc_key, page_key, date_key, time_key, user_key, mod_key, station_key, machine_key, object_action_key, reject_note_key, export_mod_key, is_interactive, sequence_num, comments, etl_job_key");
                 sb.Append(" from {0} ");
 
-                rowsAffected += inserted = this._dbProvider.ExecuteNonQuery(string.Format(sb.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteNonQuery(string.Format(sb.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
             }
 

@@ -66,7 +66,6 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
         /// <returns>Number of rows inserted into the OBJECT_AUDIT_FACT records.</returns>
         public int PerformUpdates()
         {
-            int rowsAffected = 0;
             int inserted = 0;
             
             // The batch, document and page keys are all filled before the insert below, because
@@ -90,7 +89,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb.Append("when matched then update set ");
                 sb.Append("tmp.batch_key = new.batch_key ");
                 // Matched rows get batch_dim's key. Unmatched rows keep their staged value.
-                rowsAffected += inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
 
                 // update document key
@@ -108,7 +107,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb1.Append("when matched then update set ");
                 sb1.Append("tmp.doc_key = new.doc_key ");
                 // Only temp rows whose doc_id is found in doc_dim get a new doc_key.
-                rowsAffected += inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb1.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb1.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
 
                 // update page key
@@ -127,7 +126,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb2.Append("tmp.page_key = new.page_key ");
                 // If page_dim does not yet hold the page_id, page_key stays at its staged value
                 // and is inserted into the fact as is.
-                rowsAffected += inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb2.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteMergeQuery(string.Format(sb2.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
 
 
@@ -162,8 +161,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
                 sb3.Append("batch_key, folder_key, doc_key, page_key, date_key, time_key, user_key, mod_key, station_key, machine_key, object_action_key, reject_note_key, export_mod_key, is_interactive, sequence_num, comments, etl_job_key");
                 sb3.Append(" from {0} ");
 
-                // rowsAffected adds up the three merge counts and the insert count.
-                rowsAffected += inserted = this._dbProvider.ExecuteNonQuery(string.Format(sb3.ToString(), this._tempTable));
+                inserted = this._dbProvider.ExecuteNonQuery(string.Format(sb3.ToString(), this._tempTable));
                 this._logger.LogInfo(this.GetType(), "{0} rows affected ", inserted.ToString());
             }
 
