@@ -152,6 +152,20 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             Assert.Empty(Directory.GetFiles(_folder, "*.xml"));
         }
 
+        /// <summary>A confirmation that keeps failing leaves wsa_confirm_retry once it has been retried the most times.</summary>
+        [Fact]
+        public void AConfirmationThatKeepsFailingIsDroppedAfterTheMostRetries()
+        {
+            IDataReceiver receiver = new DBProviderFactory(_config).GetWSAReceiver()[0];
+            receiver.SetupConfirmRetry(new List<string> { "KBA-" + _id });
+            _wsa.Stop();
+
+            for (int i = 0; i < _config.GetMaxConfirmRetries(); i++)
+                receiver.ProcessRetryQueues();
+
+            Assert.Equal(0, this.Staged("wsa_confirm_retry where correl_id = :id", "KBA-" + _id));
+        }
+
         /// <summary>A batch action without an id cannot be loaded: it stays queued for a later run.</summary>
         [Fact]
         public void AMessageThatCannotBeLoadedIsDelayed()

@@ -236,8 +236,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
                     catch (Exception ex)
                     {
                         _logger.LogError(this.GetType(), "Confirm retry failed. Setting up retry ....", ex);
-                        // Ids still queued under the max are skipped by CreateDBRetryList, so this
-                        // re-adds only the ids that have already hit the limit.
+                        // Ids still queued are skipped by CreateDBRetryList, so an id that hit the
+                        // limit on this pass is not queued again and is dropped below.
                         SetupConfirmRetry(confirmMsgs);
                     }
 
@@ -359,17 +359,16 @@ namespace Galtarix.Reporting.ETLAgent.Core.DataAccess
         }
 
         /// <summary>
-        /// Adds a row with retry_number 0 for each id that has no row below the max. The check
-        /// ignores action and url, so an id already queued under another action is not added again.
+        /// Adds a row with retry_number 0 for each id that has no row. The check ignores action and
+        /// url, so an id already queued under another action is not added again.
         /// </summary>
         private void CreateDBRetryList(List<string> correlData, IDBMSProvider provider, int action)
         {
             foreach (string corrid in correlData)
             {
                 var idParam = provider.CreateParameter("correl_id", corrid);
-                // A null or empty result means there is no active row. The id is passed as a
-                // parameter, while the max is inlined into the text.
-                string id = provider.ExecuteScalarString(String.Format("select correl_id from wsa_confirm_retry where correl_id = {0} and retry_number < {1}", provider.FormatParamPlaceHolder(idParam.ParameterName), _config.GetMaxConfirmRetries()), new System.Data.IDataParameter[] { idParam });
+                // A null or empty result means there is no row. The id is passed as a parameter.
+                string id = provider.ExecuteScalarString(String.Format("select correl_id from wsa_confirm_retry where correl_id = {0}", provider.FormatParamPlaceHolder(idParam.ParameterName)), new System.Data.IDataParameter[] { idParam });
                 if (string.IsNullOrEmpty(id))
                 {
                     StringBuilder sql = new StringBuilder("insert into wsa_confirm_retry ");
