@@ -59,6 +59,34 @@ namespace Galtarix.Reporting.Tests.Database
                                                       _staging.CreateParameter("machine_name", machine), _staging.CreateParameter("call_date", new DateTime(2024, 6, 1))));
         }
 
+        /// <summary>An admin action that is staged already is flagged by LoadAdminActionEx and not inserted again.</summary>
+        [Fact]
+        public void AnAdminActionStagedAlreadyIsNotInsertedAgain()
+        {
+            string id = Guid.NewGuid().ToString();
+            DataTable table = new DataTableFactory(_staging).CreateTable(typeof(AdminAction), "admin_action");
+            DataRow row = table.NewRow();
+            row["admin_action_id"] = id;
+            row["action_datetime"] = new DateTime(2024, 5, 1);
+            table.Rows.Add(row);
+            var task = new LoadAdminActionEx(new LoadAdminAction());
+
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    task.LoadData(_staging, table);
+                    task.UpdateData(_staging, table, table.TableName);
+                }
+
+                Assert.Equal(1, CountStaging("select count(*) from admin_action where admin_action_id = :id", "id", id));
+            }
+            finally
+            {
+                _staging.ExecuteNonQuery("delete from admin_action where admin_action_id = :id", _staging.CreateParameter("id", id));
+            }
+        }
+
         /// <summary>InsertOneReturnId's "returning ... into", with systimestamp in the insert.</summary>
         [Fact]
         public void CreateEtlJobReturnsTheKeyOfTheNewJob()
