@@ -255,6 +255,23 @@ namespace Galtarix.Reporting.Tests.EndToEnd
             Assert.Equal(1, this.InWarehouse("page_dim p join batch_sess_snapshot_fact f on f.batch_key = p.batch_key and f.etl_job_key = p.etl_job_key where f.batch_sess_id = :id", "KBA-" + _id + "-2"));
         }
 
+        /// <summary>A later recognition session of a loaded field keeps the values of its first recognition.</summary>
+        [Fact]
+        public void ALaterRecognitionKeepsTheFirstRecognitionValues()
+        {
+            foreach (string session in new[] { "", "-2" })
+            {
+                this.Queue("kc_batch_action");
+                string file = Directory.GetFiles(_folder, "*.xml")[0];
+                string text = File.ReadAllText(file).Replace("s_typ_is_val", "s_typ_is_rec");
+                File.WriteAllText(file, session == "" ? text : text.Replace("KBA-" + _id, "KBA-" + _id + session).Replace("T10:05:00", "T11:05:00").Replace("<rec_con_per>90", "<rec_con_per>50"));
+                this.RunMqStaging();
+                Assert.Equal(TaskExitCode.Success, EtlTaskFactory.CreateWarehouseTask(_config).Execute());
+            }
+
+            Assert.Equal(1, this.InWarehouse("field_accum_fact f join doc_dim d on d.doc_key = f.doc_key where f.field_confidence_perc = 90 and d.doc_id = :id", _doc));
+        }
+
         [Fact]
         public void AStandbyAgentTakesOverWhenThePrimaryStopsCheckingIn()
         {

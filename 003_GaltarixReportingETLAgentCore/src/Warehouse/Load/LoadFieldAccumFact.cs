@@ -147,19 +147,19 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
 
                 if (Semaphore.GetInstance().IsManualServiceStopRequested())
                     throw new ServiceStoppingException();
-                _logger.LogInfo(GetType(), "Update latest recognition set/update values ... ");
-                builder = _dbProvider is SqlDataProvider ? GetUpdateRecognitionSetValuesLatestMSSQL() : GetUpdateRecognitionSetValuesLatestOracle();
-                // The 1 passed here is tested as a bit mask against session_type, so only staging
-                // rows whose session_type has that bit set take part.
+                _logger.LogInfo(GetType(), "Update recognition set/update values that are only set in the first recognition session ... ");
+                builder = _dbProvider is SqlDataProvider ? GetUpdateRecognitionSetValuesFirstMSSQL() : GetUpdateRecognitionSetValuesFirstOracle();
+                // This step runs before the latest-recognition step moves dt_last_recog forward,
+                // so its "<=" test compares against the date of the recognition stored so far.
                 totalUpdateCount += rowAffected = _dbProvider.ExecuteMergeQuery(string.Format(builder.ToString(), mergeTable, 1));
                 _logger.LogInfo(GetType(), "{0} rows affected ", rowAffected.ToString());
 
                 if (Semaphore.GetInstance().IsManualServiceStopRequested())
                     throw new ServiceStoppingException();
-                _logger.LogInfo(GetType(), "Update recognition set/update values that are only set in the first recognition session ... ");
-                builder = _dbProvider is SqlDataProvider ? GetUpdateRecognitionSetValuesFirstMSSQL() : GetUpdateRecognitionSetValuesFirstOracle();
-                // This step runs after the latest-recognition step has already moved dt_last_recog
-                // forward, so its "<=" test compares against the updated date.
+                _logger.LogInfo(GetType(), "Update latest recognition set/update values ... ");
+                builder = _dbProvider is SqlDataProvider ? GetUpdateRecognitionSetValuesLatestMSSQL() : GetUpdateRecognitionSetValuesLatestOracle();
+                // The 1 passed here is tested as a bit mask against session_type, so only staging
+                // rows whose session_type has that bit set take part.
                 totalUpdateCount += rowAffected = _dbProvider.ExecuteMergeQuery(string.Format(builder.ToString(), mergeTable, 1));
                 _logger.LogInfo(GetType(), "{0} rows affected ", rowAffected.ToString());
 
@@ -392,7 +392,7 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Load
             builder.Append("field_recog_status_key = new.field_recog_status_key, ");
             builder.Append("dt_last_recog = new.dt_last_recog ");
             // Strictly newer recognition only; it also moves dt_last_recog, which the
-            // first-recognition step then reads.
+            // first-recognition step has read before.
             builder.Append("where new.dt_last_recog > field_accum_fact.dt_last_recog ");
             return builder;
         }
