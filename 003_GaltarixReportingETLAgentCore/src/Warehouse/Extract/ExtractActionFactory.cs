@@ -226,11 +226,8 @@ namespace Galtarix.Reporting.ETLAgent.Core.Warehouse.Extract
             }
             else
             {
-                // The folder extractor reads t_change_details_page_act, the same field the
-                // page-action create method takes and clears, so whichever of the two runs second
-                // gets null.
-                var wsa = new Extract.WSA.ExtractChangeDetailFolderActionWSA(_receiveWSATask.t_change_details_page_act);
-                _receiveWSATask.t_change_details_page_act = null;
+                var wsa = new Extract.WSA.ExtractChangeDetailFolderActionWSA(_receiveWSATask.t_change_details_folder_act);
+                _receiveWSATask.t_change_details_folder_act = null;
                 return wsa;
             }
         }
