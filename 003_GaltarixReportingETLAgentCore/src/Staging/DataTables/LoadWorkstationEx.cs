@@ -62,13 +62,21 @@ namespace Galtarix.Reporting.ETLAgent.Core.Staging.DataTables
             {
                 query.Append(" where new.call_date > w.call_date ");
             }
+            // On Oracle the new row's key comes from the table's sequence, as in LoadWorkstation.
+            string keyString = string.Empty;
+            string seqString = string.Empty;
+            if (dataProvider is OracleDataProvider)
+            {
+                keyString = table.TableName + "_key, ";
+                seqString = table.TableName + "_seq.nextval, ";
+            }
             query.Append(" when not matched then insert ");
-            query.Append(" (machine_name, call_date, site_name, call_info) ");
+            query.Append(" ({1}machine_name, call_date, site_name, call_info) ");
             query.Append(" values ");
-            query.Append(" (new.machine_name, new.call_date, new.site_name, new.call_info) ");
+            query.Append(" ({2}new.machine_name, new.call_date, new.site_name, new.call_info) ");
 
             // Several temp rows with the same machine_name may match one target row.
-            totalCount += dataProvider.ExecuteMergeQuery(String.Format(query.ToString(), tempTable));
+            totalCount += dataProvider.ExecuteMergeQuery(String.Format(query.ToString(), tempTable, keyString, seqString));
             #endregion
 
             return totalCount;
